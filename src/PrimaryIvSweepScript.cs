@@ -168,7 +168,7 @@ namespace Agilent.B1500.Test.Methods.PrimitiveTest.TelbeTo
             if (p != null)
             {
                 String tmp = null;
-                p.GetValue(out tmp);
+                p.GetValue(ref tmp);
 
                 // A value that matches a known stop criterion becomes the descriptor, which also
                 // clears the script through the property setter. Any other text is kept as a
@@ -189,7 +189,7 @@ namespace Agilent.B1500.Test.Methods.PrimitiveTest.TelbeTo
             if (p != null)
             {
                 String tmp = null;
-                p.GetValue(out tmp);
+                p.GetValue(ref tmp);
 
                 // PostSweepOutput.FindInSet で扱えない値はスクリプトとして保持し、PostOutput に設定しない
                 DataModels.IDescriptor v = Instrumentation.Models.TelbeTo.Intrinsics.PostSweepOutput.FindInSet(tmp);
@@ -208,7 +208,7 @@ namespace Agilent.B1500.Test.Methods.PrimitiveTest.TelbeTo
             if (p != null)
             {
                 String tmp = null;
-                p.GetValue(out tmp);
+                p.GetValue(ref tmp);
 
                 // Text that names no Switch value is treated as a script, so BiasRetention keeps
                 // its previous value until Evaluate runs.

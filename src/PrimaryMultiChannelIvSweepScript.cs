@@ -289,7 +289,7 @@ namespace Agilent.B1500.Test.Methods.PrimitiveTest.TelbeTo
             if (q != null)
             {
                 String tmp = null;
-                q.GetValue(out tmp);
+                q.GetValue(ref tmp);
                 // FindInLoci is tried first. A value that does not match is kept as a locus script
                 // rather than assigned.
                 DataModels.IDescriptor v = Instrumentation.Models.TelbeTo.Intrinsics.SweepMode.FindInLoci(tmp);
@@ -308,7 +308,7 @@ namespace Agilent.B1500.Test.Methods.PrimitiveTest.TelbeTo
             if (q != null)
             {
                 String tmp = null;
-                q.GetValue(out tmp);
+                q.GetValue(ref tmp);
                 DataModels.IDescriptor v = Instrumentation.Models.TelbeTo.Primitives.SweepScale.FindInSet(tmp);
 
                 if (v != null)
@@ -325,7 +325,7 @@ namespace Agilent.B1500.Test.Methods.PrimitiveTest.TelbeTo
             if (q != null)
             {
                 String tmp = null;
-                q.GetValue(out tmp);
+                q.GetValue(ref tmp);
 
                 // A string value is taken as a step script. Otherwise the value is read as a
                 // number, and the current step is kept as the default if that read fails to set
@@ -337,7 +337,7 @@ namespace Agilent.B1500.Test.Methods.PrimitiveTest.TelbeTo
                 else
                 {
                     double val = Step.Value;
-                    q.GetValue(out val);
+                    q.GetValue(ref val);
                     Step = new DataModels.FullScaleQualifiedDouble(val);
                 }
             }
@@ -346,7 +346,7 @@ namespace Agilent.B1500.Test.Methods.PrimitiveTest.TelbeTo
             if (q != null)
             {
                 String tmp = null;
-                q.GetValue(out tmp);
+                q.GetValue(ref tmp);
 
                 DataModels.IDescriptor v = Instrumentation.Models.TelbeTo.Primitives.SweepStopCriterion.FindInSet(tmp);
 
@@ -364,7 +364,7 @@ namespace Agilent.B1500.Test.Methods.PrimitiveTest.TelbeTo
             if (q != null)
             {
                 String tmp = null;
-                q.GetValue(out tmp);
+                q.GetValue(ref tmp);
 
                 // PostSweepOutput.FindInSet で扱えない値はスクリプトとして保持し、PostOutput に設定しない
                 DataModels.IDescriptor v = Instrumentation.Models.TelbeTo.Intrinsics.PostSweepOutput.FindInSet(tmp);
@@ -383,7 +383,7 @@ namespace Agilent.B1500.Test.Methods.PrimitiveTest.TelbeTo
             if (q != null)
             {
                 String tmp = null;
-                q.GetValue(out tmp);
+                q.GetValue(ref tmp);
 
                 Instrumentation.Models.TelbeTo.Intrinsics.Switch v = Instrumentation.Models.TelbeTo.Intrinsics.Switch.FindInSet(tmp);
 

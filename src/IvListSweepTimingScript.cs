@@ -1,0 +1,21 @@
+using System;
+using Agilent.B1500.DataModels;
+using Agilent.B1500.Instrumentation.Models.Generic.Primitives.ServiceInterface;
+using Agilent.B1500.Instrumentation.Models.Spa.Primitives;
+using Agilent.B1500.Instrumentation.Models.TelbeTo.Primitives;
+using Agilent.B1500.Instrumentation.Models.TelbeTo.Primitives.ServiceInterface;
+using Agilent.B1500.Test.Methods.PrimitiveTest.ServiceInterface;
+using Agilent.B1500.Transport;
+
+namespace Agilent.B1500.Test.Methods.PrimitiveTest.TelbeTo
+{
+    // SKELETON: to be written for real.
+    public class IvListSweepTimingScript : IvListSweepTimingSetup, IIvListSweepTimingScript
+    {
+        public IvListSweepTimingScript() : base(new NullSetupContext()) { }
+        public void Evaluate(IScriptContext context) { throw new NotImplementedException(); }
+        public void Pack(IParameterPack package) { throw new NotImplementedException(); }
+        public void Unpack(IParameterPack package) { throw new NotImplementedException(); }
+        public override object Clone() { throw new NotImplementedException(); }
+    }
+}

@@ -1,17 +1,37 @@
-using System;
-using Agilent.B1500.DataModels;
-using Agilent.B1500.Instrumentation.Models.Generic.Primitives.ServiceInterface;
-using Agilent.B1500.Instrumentation.Models.Spa.Primitives;
 using Agilent.B1500.Instrumentation.Models.TelbeTo.Primitives;
 using Agilent.B1500.Instrumentation.Models.TelbeTo.Primitives.ServiceInterface;
+using Agilent.B1500.Instrumentation.Models.Generic.Primitives.ServiceInterface;
 using Agilent.B1500.Test.Methods.PrimitiveTest.ServiceInterface;
-using Agilent.B1500.Transport;
 
 namespace Agilent.B1500.Test.Methods.PrimitiveTest.TelbeTo
 {
-    // SKELETON: to be written for real.
-    public class MonitorScriptSequence : MonitorSetupSequence, IMonitorScriptSequence
+    /// <summary>
+    /// Sequence that builds scriptable monitors for each resource.
+    /// </summary>
+    public class MonitorScriptSequence :
+        MonitorSetupSequence,
+        IMonitorScriptSequence
     {
-        public override object Clone() { throw new NotImplementedException(); }
+        /// <summary>
+        /// Non-SMU resources get no monitor; null is returned rather than an exception.
+        /// </summary>
+        protected override SmuIvMonitorSetup Create(ISetupContext context, IResourceDescriptor resDscr)
+        {
+            SmuDescriptor smuDscr = resDscr as SmuDescriptor;
+
+            if (smuDscr != null)
+            {
+                return new SmuIvMonitorScript(context, smuDscr);
+            }
+            return null;
+        }
+
+        public MonitorScriptSequence() { }
+        protected MonitorScriptSequence(MonitorScriptSequence x) : base(x) { }
+
+        public override object Clone()
+        {
+            return new MonitorScriptSequence(this);
+        }
     }
 }

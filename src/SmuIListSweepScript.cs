@@ -95,6 +95,11 @@ namespace Agilent.B1500.Test.Methods.PrimitiveTest.TelbeTo
             }
         }
 
+        /// <summary>
+        /// Start of every parameter key and of the zip entry name.
+        /// </summary>
+        protected virtual string KeyPrefix { get { return "Measurement.Primary."; } }
+
         #endregion
 
         #region ICloneable メンバ
@@ -126,7 +131,7 @@ namespace Agilent.B1500.Test.Methods.PrimitiveTest.TelbeTo
             if (SourcesScript != null)
             {
                 package.AddParameter(
-                    "Measurement.Primary.Sources",
+                    KeyPrefix + "Sources",
                     index, SourcesScript);
             }
             else
@@ -149,11 +154,11 @@ namespace Agilent.B1500.Test.Methods.PrimitiveTest.TelbeTo
                         serialized.Position = 0;
                         var compressor = new Agilent.B1500.Compression.Zip.ZipCompressor();
                         compressor.Compress(serialized, raw,
-                            "Measurement.Primary.Sources");
+                            KeyPrefix + "Sources");
                     }
 
                     package.AddParameter(
-                        "Measurement.Primary.Sources",
+                        KeyPrefix + "Sources",
                         index, raw.ToArray());
                 }
             }
@@ -161,26 +166,26 @@ namespace Agilent.B1500.Test.Methods.PrimitiveTest.TelbeTo
             if (ComplianceScript != null)
             {
                 package.AddParameter(
-                    "Measurement.Primary.Compliance",
+                    KeyPrefix + "Compliance",
                     index, ComplianceScript);
             }
             else
             {
                 package.AddParameter(
-                    "Measurement.Primary.Compliance",
+                    KeyPrefix + "Compliance",
                     index, Compliance.Value);
             }
 
             if (PowerComplianceScript != null)
             {
                 package.AddParameter(
-                    "Measurement.Primary.PowerCompliance",
+                    KeyPrefix + "PowerCompliance",
                     index, PowerComplianceScript);
             }
             else
             {
                 package.AddParameter(
-                    "Measurement.Primary.PowerCompliance",
+                    KeyPrefix + "PowerCompliance",
                     index, PowerCompliance.Value);
             }
         }
@@ -195,7 +200,7 @@ namespace Agilent.B1500.Test.Methods.PrimitiveTest.TelbeTo
             byte[] byteArrayValue;
 
             p = package.Parameters[
-                "Measurement.Primary.Sources", index];
+                KeyPrefix + "Sources", index];
             if (p != null)
             {
                 stringValue = null;
@@ -218,7 +223,7 @@ namespace Agilent.B1500.Test.Methods.PrimitiveTest.TelbeTo
                         {
                             var compressor = new Agilent.B1500.Compression.Zip.ZipCompressor();
                             compressor.Decompress(raw,
-                                "Measurement.Primary.Sources",
+                                KeyPrefix + "Sources",
                                 deserialized);
 
                             deserialized.Position = 0;
@@ -239,7 +244,7 @@ namespace Agilent.B1500.Test.Methods.PrimitiveTest.TelbeTo
             }
 
             p = package.Parameters[
-                "Measurement.Primary.Compliance", index];
+                KeyPrefix + "Compliance", index];
             if (p != null)
             {
                 stringValue = null;
@@ -258,7 +263,7 @@ namespace Agilent.B1500.Test.Methods.PrimitiveTest.TelbeTo
             }
 
             p = package.Parameters[
-                "Measurement.Primary.PowerCompliance", index];
+                KeyPrefix + "PowerCompliance", index];
             if (p != null)
             {
                 stringValue = null;

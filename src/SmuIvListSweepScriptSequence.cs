@@ -1,17 +1,36 @@
-using System;
-using Agilent.B1500.DataModels;
-using Agilent.B1500.Instrumentation.Models.Generic.Primitives.ServiceInterface;
-using Agilent.B1500.Instrumentation.Models.Spa.Primitives;
+using Agilent.B1500.Instrumentation;
 using Agilent.B1500.Instrumentation.Models.TelbeTo.Primitives;
 using Agilent.B1500.Instrumentation.Models.TelbeTo.Primitives.ServiceInterface;
-using Agilent.B1500.Test.Methods.PrimitiveTest.ServiceInterface;
-using Agilent.B1500.Transport;
+using Agilent.B1500.Instrumentation.Models.Generic.Primitives.ServiceInterface;
 
 namespace Agilent.B1500.Test.Methods.PrimitiveTest.TelbeTo
 {
-    // SKELETON: to be written for real.
-    public class SmuIvListSweepScriptSequence : SmuIvListSweepSetupSequence
+    /// <summary>
+    /// Sequence that builds scriptable list sweep channels for each resource.
+    /// </summary>
+    public class SmuIvListSweepScriptSequence :
+        SmuIvListSweepSetupSequence
     {
-        public override object Clone() { throw new NotImplementedException(); }
+        /// <summary>
+        /// Non-SMU resources yield null instead of a setup.
+        /// </summary>
+        protected override SmuIvListSweepSetup Create(ISetupContext context, IResourceDescriptor resDscr)
+        {
+            SmuDescriptor smuDscr = resDscr as SmuDescriptor;
+
+            if (smuDscr != null)
+            {
+                return new SmuIvListSweepScript(context, smuDscr);
+            }
+            return null;
+        }
+
+        public SmuIvListSweepScriptSequence() { }
+        protected SmuIvListSweepScriptSequence(SmuIvListSweepScriptSequence x) : base(x) { }
+
+        public override object Clone()
+        {
+            return new SmuIvListSweepScriptSequence(this);
+        }
     }
 }

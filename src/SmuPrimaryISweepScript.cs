@@ -1,19 +1,43 @@
-using System;
-using Agilent.B1500.DataModels;
-using Agilent.B1500.Instrumentation.Models.Generic.Primitives.ServiceInterface;
-using Agilent.B1500.Instrumentation.Models.Spa.Primitives;
-using Agilent.B1500.Instrumentation.Models.TelbeTo.Primitives;
-using Agilent.B1500.Instrumentation.Models.TelbeTo.Primitives.ServiceInterface;
 using Agilent.B1500.Test.Methods.PrimitiveTest.ServiceInterface;
 using Agilent.B1500.Transport;
 
 namespace Agilent.B1500.Test.Methods.PrimitiveTest.TelbeTo
 {
-    // SKELETON: to be written for real.
-    public class SmuPrimaryISweepScript : SmuISweepRangeScript, ISmuPrimaryISweepScript
-    {
-        public void Pack(IParameterPack package) { throw new NotImplementedException(); }
-        public void Unpack(IParameterPack package) { throw new NotImplementedException(); }
-        public override object Clone() { throw new NotImplementedException(); }
-    }
+	/// <summary>
+	/// Represents scriptable current sweep of the single-channel primary sweep.
+	/// </summary>
+	public class SmuPrimaryISweepScript : SmuISweepRangeScript, ISmuPrimaryISweepScript
+	{
+		//
+		// Constructors.
+		//
+		public
+		SmuPrimaryISweepScript( ) : base( )
+		{
+		}
+		protected
+		SmuPrimaryISweepScript( SmuPrimaryISweepScript x ) : base( x )
+		{
+		}
+
+		//
+		// Public methods.
+		//
+		public override object
+		Clone( )
+		{
+			return new SmuPrimaryISweepScript( this );
+		}
+		public void
+		Pack( IParameterPack package )
+		{
+			// The single sweep takes index 0.
+			Pack( package, 0 );
+		}
+		public void
+		Unpack( IParameterPack package )
+		{
+			Unpack( package, 0 );
+		}
+	}
 }

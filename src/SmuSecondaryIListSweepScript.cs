@@ -1,19 +1,53 @@
-using System;
-using Agilent.B1500.DataModels;
-using Agilent.B1500.Instrumentation.Models.Generic.Primitives.ServiceInterface;
-using Agilent.B1500.Instrumentation.Models.Spa.Primitives;
-using Agilent.B1500.Instrumentation.Models.TelbeTo.Primitives;
-using Agilent.B1500.Instrumentation.Models.TelbeTo.Primitives.ServiceInterface;
 using Agilent.B1500.Test.Methods.PrimitiveTest.ServiceInterface;
 using Agilent.B1500.Transport;
 
 namespace Agilent.B1500.Test.Methods.PrimitiveTest.TelbeTo
 {
-    // SKELETON: to be written for real.
-    public class SmuSecondaryIListSweepScript : SmuIListSweepScript, ISmuSecondaryIListSweepScript
+    /// <summary>
+    /// Secondary list sweep: the settings and packing of SmuIListSweepScript under the
+    /// "Measurement.Secondary." keys at index 0.
+    /// </summary>
+    public class SmuSecondaryIListSweepScript
+        : SmuIListSweepScript, ISmuSecondaryIListSweepScript
     {
-        public void Pack(IParameterPack package) { throw new NotImplementedException(); }
-        public void Unpack(IParameterPack package) { throw new NotImplementedException(); }
-        public override object Clone() { throw new NotImplementedException(); }
+        #region 構築/破棄
+
+        public SmuSecondaryIListSweepScript()
+        {
+        }
+
+        protected SmuSecondaryIListSweepScript(SmuSecondaryIListSweepScript x) : base(x)
+        {
+        }
+
+        #endregion
+
+        #region プロパティ
+
+        protected override string KeyPrefix { get { return "Measurement.Secondary."; } }
+
+        #endregion
+
+        #region ICloneable メンバ
+        public override object Clone()
+        {
+            return new SmuSecondaryIListSweepScript(this);
+        }
+        #endregion
+
+        #region IPackable メンバ
+
+        public void Pack(IParameterPack package)
+        {
+            Pack(package, 0);
+        }
+
+        public void Unpack(IParameterPack package)
+        {
+            Unpack(package, 0);
+        }
+
+        #endregion
     }
+
 }

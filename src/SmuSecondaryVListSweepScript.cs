@@ -1,17 +1,31 @@
-using System;
-using Agilent.B1500.DataModels;
-using Agilent.B1500.Instrumentation.Models.Generic.Primitives.ServiceInterface;
-using Agilent.B1500.Instrumentation.Models.Spa.Primitives;
-using Agilent.B1500.Instrumentation.Models.TelbeTo.Primitives;
-using Agilent.B1500.Instrumentation.Models.TelbeTo.Primitives.ServiceInterface;
 using Agilent.B1500.Test.Methods.PrimitiveTest.ServiceInterface;
-using Agilent.B1500.Transport;
 
 namespace Agilent.B1500.Test.Methods.PrimitiveTest.TelbeTo
 {
-    // SKELETON: to be written for real.
-    public class SmuSecondaryVListSweepScript : SmuSecondaryIListSweepScript, ISmuSecondaryVListSweepScript
+    /// <summary>
+    /// Voltage twin of SmuSecondaryIListSweepScript, with the same settings and keys.
+    /// </summary>
+    public class SmuSecondaryVListSweepScript
+        : SmuSecondaryIListSweepScript, ISmuSecondaryVListSweepScript
     {
-        public override object Clone() { throw new NotImplementedException(); }
+        #region 構築/破棄
+
+        public SmuSecondaryVListSweepScript()
+        {
+        }
+
+        protected SmuSecondaryVListSweepScript(SmuSecondaryVListSweepScript x) : base(x)
+        {
+        }
+
+        #endregion
+
+        #region ICloneable メンバ
+        public override object Clone()
+        {
+            return new SmuSecondaryVListSweepScript(this);
+        }
+        #endregion
     }
+
 }

@@ -1,17 +1,32 @@
-using System;
-using Agilent.B1500.DataModels;
-using Agilent.B1500.Instrumentation.Models.Generic.Primitives.ServiceInterface;
-using Agilent.B1500.Instrumentation.Models.Spa.Primitives;
-using Agilent.B1500.Instrumentation.Models.TelbeTo.Primitives;
-using Agilent.B1500.Instrumentation.Models.TelbeTo.Primitives.ServiceInterface;
 using Agilent.B1500.Test.Methods.PrimitiveTest.ServiceInterface;
-using Agilent.B1500.Transport;
 
 namespace Agilent.B1500.Test.Methods.PrimitiveTest.TelbeTo
 {
-    // SKELETON: to be written for real.
-    public class SmuSecondaryVSweepScript : SmuSecondaryISweepScript, ISmuSecondaryVSweepScript
-    {
-        public override object Clone() { throw new NotImplementedException(); }
-    }
+	/// <summary>
+	/// Represents scriptable voltage sweep of the secondary sweep; same settings and keys as the
+	/// current one.
+	/// </summary>
+	public class SmuSecondaryVSweepScript : SmuSecondaryISweepScript, ISmuSecondaryVSweepScript
+	{
+		//
+		// Constructors.
+		//
+		public
+		SmuSecondaryVSweepScript( ) : base( )
+		{
+		}
+		protected
+		SmuSecondaryVSweepScript( SmuSecondaryVSweepScript x ) : base( x )
+		{
+		}
+
+		//
+		// Public methods.
+		//
+		public override object
+		Clone( )
+		{
+			return new SmuSecondaryVSweepScript( this );
+		}
+	}
 }

@@ -1,17 +1,29 @@
-using System;
-using Agilent.B1500.DataModels;
-using Agilent.B1500.Instrumentation.Models.Generic.Primitives.ServiceInterface;
-using Agilent.B1500.Instrumentation.Models.Spa.Primitives;
-using Agilent.B1500.Instrumentation.Models.TelbeTo.Primitives;
-using Agilent.B1500.Instrumentation.Models.TelbeTo.Primitives.ServiceInterface;
-using Agilent.B1500.Test.Methods.PrimitiveTest.ServiceInterface;
-using Agilent.B1500.Transport;
-
 namespace Agilent.B1500.Test.Methods.PrimitiveTest.TelbeTo
 {
-    // SKELETON: to be written for real.
-    public class SmuVBiasScript : SmuIBiasScript
+    /// <summary>
+    /// Voltage bias; its settings, scripts and keys are those of the current bias.
+    /// </summary>
+    public class SmuVBiasScript
+        : SmuIBiasScript
     {
-        public override object Clone() { throw new NotImplementedException(); }
+        #region 構築/破棄
+
+        public SmuVBiasScript()
+        {
+        }
+
+        protected SmuVBiasScript(SmuVBiasScript x) : base(x)
+        {
+        }
+
+        #endregion
+
+        #region ICloneable メンバ
+        public override object Clone()
+        {
+            return new SmuVBiasScript(this);
+        }
+        #endregion
     }
+
 }

@@ -1,19 +1,48 @@
-using System;
-using Agilent.B1500.DataModels;
-using Agilent.B1500.Instrumentation.Models.Generic.Primitives.ServiceInterface;
-using Agilent.B1500.Instrumentation.Models.Spa.Primitives;
-using Agilent.B1500.Instrumentation.Models.TelbeTo.Primitives;
-using Agilent.B1500.Instrumentation.Models.TelbeTo.Primitives.ServiceInterface;
 using Agilent.B1500.Test.Methods.PrimitiveTest.ServiceInterface;
+using Agilent.B1500.Test.Methods;
 using Agilent.B1500.Transport;
 
 namespace Agilent.B1500.Test.Methods.PrimitiveTest.TelbeTo
 {
-    // SKELETON: to be written for real.
-    public class SmuVPulseScript : SmuVPulseChannelScript, ISmuVPulseScript
+    /// <summary>
+    /// Voltage pulse of a function: the channel pulse's settings, packed without an index (as
+    /// index 0).
+    /// </summary>
+    public class SmuVPulseScript
+        : SmuVPulseChannelScript, ISmuVPulseScript, IPackable
     {
-        public void Pack(IParameterPack package) { throw new NotImplementedException(); }
-        public void Unpack(IParameterPack package) { throw new NotImplementedException(); }
-        public override object Clone() { throw new NotImplementedException(); }
+        #region 構築/破棄
+
+        public SmuVPulseScript()
+        {
+        }
+
+        protected SmuVPulseScript(SmuVPulseScript x) : base(x)
+        {
+        }
+
+        #endregion
+
+        #region ICloneable メンバ
+        public override object Clone()
+        {
+            return new SmuVPulseScript(this);
+        }
+        #endregion
+
+        #region IPackable メンバ
+
+        public void Pack(IParameterPack package)
+        {
+            Pack(package, 0);
+        }
+
+        public void Unpack(IParameterPack package)
+        {
+            Unpack(package, 0);
+        }
+
+        #endregion
     }
+
 }

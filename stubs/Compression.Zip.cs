@@ -1,5 +1,6 @@
 // Stand-in for the instrument framework's zip compressor: one zip entry, named by the caller, through
 // System.IO.Compression.
+using System;
 using System.IO;
 using System.IO.Compression;
 
@@ -10,9 +11,11 @@ namespace Agilent.B1500.Compression.Zip
         public void Compress(Stream source, Stream destination, string entryName)
         {
             using (var zip = new ZipArchive(destination, ZipArchiveMode.Create, true))
-            using (var entry = zip.CreateEntry(entryName).Open())
             {
-                source.CopyTo(entry);
+                ZipArchiveEntry entry = zip.CreateEntry(entryName);
+                // A fixed time makes the same data give the same bytes.
+                entry.LastWriteTime = new DateTimeOffset(1980, 1, 1, 0, 0, 0, TimeSpan.Zero);
+                using (var s = entry.Open()) { source.CopyTo(s); }
             }
         }
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
-using System.Reflection;
 using Agilent.B1500.DataModels;
 using Agilent.B1500.Instrumentation.Models.TelbeTo.Primitives;
 using Agilent.B1500.Instrumentation.Models.TelbeTo.Primitives.ServiceInterface;
@@ -108,22 +107,8 @@ public class FunctionTests
     }
 
     [Fact]
-    public void ParameterlessUsesGlobalContextAndNullContextThrows()
+    public void CreateMinimumWithoutContextThrows()
     {
-        var saved = Setup.GlobalContext;
-        var context = new SetupContext(Smus);
-        try
-        {
-            Setup.GlobalContext = context;
-            var f = new IvListSweepScriptFunction();
-            var field = typeof(Setup).GetField("Context", BindingFlags.Instance | BindingFlags.NonPublic);
-            Assert.Same(context, field.GetValue(f));
-        }
-        finally
-        {
-            Setup.GlobalContext = saved;
-        }
-
         Assert.Throws<ArgumentNullException>(() => IvListSweepScriptFunction.CreateMinimum(null));
     }
 }

@@ -82,7 +82,6 @@ namespace Agilent.B1500.Test.Methods.PrimitiveTest.ServiceInterface
 
     public class NonSmuDescriptorScriptException : Exception
     {
-        public NonSmuDescriptorScriptException(string script) : base("Not an SMU descriptor script: " + script) { Script = script; }
-        public string Script { get; private set; }
+        public NonSmuDescriptorScriptException(string script) : base("Not an SMU descriptor script: " + script) { }
     }
 }

@@ -46,8 +46,7 @@ namespace Agilent.B1500.DataModels
 
     public class IntegralQualifiedDouble : QualifiedDouble
     {
-        public IntegralQualifiedDouble(double value, InvalidValidityQualifier qualifier) : base(value) { Qualifier = qualifier; }
-        public InvalidValidityQualifier Qualifier { get; private set; }
+        public IntegralQualifiedDouble(double value, InvalidValidityQualifier qualifier) : base(value) { }
     }
 
     public interface IQualifiedDoubleVectorCollection

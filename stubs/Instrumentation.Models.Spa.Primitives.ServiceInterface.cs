@@ -15,9 +15,8 @@ namespace Agilent.B1500.Instrumentation.Models.Spa.Primitives.ServiceInterface
     public class ComplianceOutOfRangeException : Exception
     {
         public ComplianceOutOfRangeException(string what, string var, double limit)
-            : base(var + ": " + what + " compliance is past its limit " + limit) { Var = var; Limit = limit; }
+            : base(var + ": " + what + " compliance is past its limit " + limit) { Var = var; }
         public string Var { get; private set; }
-        public double Limit { get; private set; }
     }
 
     public class SmuVCmpOutOfRangeException : ComplianceOutOfRangeException { public SmuVCmpOutOfRangeException(string var, double limit) : base("voltage", var, limit) { } }

@@ -417,10 +417,13 @@ namespace Agilent.B1500.Test.Methods.PrimitiveTest.TelbeTo
 
             try
             {
-                // Unlike the other descriptor scripts, a locus that does not match is not turned
-                // into an out-of-options error. Whatever FindInLoci returns, including null, is
-                // assigned.
-                base.Locus = Instrumentation.Models.TelbeTo.Intrinsics.SweepMode.FindInLoci(context.EvaluateAsString(locusScript));
+                string val = context.EvaluateAsString(locusScript);
+                DataModels.IDescriptor d = Instrumentation.Models.TelbeTo.Intrinsics.SweepMode.FindInLoci(val);
+                if (d == null)
+                {
+                    throw new Instrumentation.Models.Spa.Primitives.ServiceInterface.SmuSweepLocusOutOfOptionsException(val, Instrumentation.Models.TelbeTo.Intrinsics.SweepMode.Loci);
+                }
+                base.Locus = d;
             }
             catch (Methods.ServiceInterface.NonStringScriptException)
             {

@@ -75,9 +75,8 @@ namespace Agilent.B1500.Test.Methods.PrimitiveTest.TelbeTo
             set { base.PowerCompliance = value; PowerComplianceScript = null; }
         }
         /// <summary>
-        /// A value that ParseAsPowerCompliance accepts is not stored as a script; only text that
-        /// makes it throw ArgumentException is kept. A plain number therefore leaves any earlier
-        /// script unchanged.
+        /// A value that ParseAsPowerCompliance accepts is applied as a fixed value and clears any
+        /// earlier script; only text that makes it throw ArgumentException is kept as a script.
         /// </summary>
         public string PowerComplianceScript
         {
@@ -87,6 +86,7 @@ namespace Agilent.B1500.Test.Methods.PrimitiveTest.TelbeTo
                 try
                 {
                     ParseAsPowerCompliance(value);
+                    powerComplianceScript = null;
                 }
                 catch (ArgumentException)
                 {
@@ -271,8 +271,8 @@ namespace Agilent.B1500.Test.Methods.PrimitiveTest.TelbeTo
 
                 if (stringValue != null)
                 {
-                    // This goes through the filtering setter, so a stored script that parses as a
-                    // power compliance value is dropped.
+                    // This goes through the filtering setter, so a stored text that parses as a
+                    // power compliance value is applied as the value, not kept as a script.
                     PowerComplianceScript = stringValue;
                 }
                 else

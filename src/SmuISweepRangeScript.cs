@@ -111,11 +111,10 @@ namespace Agilent.B1500.Test.Methods.PrimitiveTest.TelbeTo
 				try
 				{
 					base.ParseAsPowerCompliance( value );
+					powerComplianceScript = null;
 				}
 				catch ( ArgumentException )
 				{
-					// On the accepted path the stored script is left unchanged, so a script set
-					// earlier still stays.
 					powerComplianceScript = value;
 				}
 			}

@@ -23,6 +23,7 @@ namespace Agilent.B1500.Instrumentation.Models.Spa.Primitives.ServiceInterface
     public class SmuICmpOutOfRangeException : ComplianceOutOfRangeException { public SmuICmpOutOfRangeException(string var, double limit) : base("current", var, limit) { } }
     public class SmuSweepStopConditionOutOfOptionsException : OutOfOptionsException { public SmuSweepStopConditionOutOfOptionsException(string value, IDescriptor[] options) : base("Stop condition", value, options) { } }
     public class SmuSweepScaleOutOfOptionsException : OutOfOptionsException { public SmuSweepScaleOutOfOptionsException(string value, IDescriptor[] options) : base("Sweep scale", value, options) { } }
+    public class SmuSweepLocusOutOfOptionsException : OutOfOptionsException { public SmuSweepLocusOutOfOptionsException(string value, IDescriptor[] options) : base("Sweep locus", value, options) { } }
     public class PostOutputOutOfOptionsException : OutOfOptionsException { public PostOutputOutOfOptionsException(string value, IDescriptor[] options) : base("Post output", value, options) { } }
     public class BiasRetentionOutOfOptionsException : OutOfOptionsException { public BiasRetentionOutOfOptionsException(string value, IDescriptor[] options) : base("Bias retention", value, options) { } }
     public class SelectorSemiconductorRelayOutOfOptionsException : OutOfOptionsException

@@ -196,7 +196,8 @@ public class CoreScriptTests
 
         sweep.PowerComplianceScript = "pc";
         sweep.PowerComplianceScript = "0.7";
-        Assert.Equal("pc", sweep.PowerComplianceScript);
+        Assert.Null(sweep.PowerComplianceScript);
+        Assert.Equal(0.7, sweep.PowerCompliance.Value);
     }
 
     [Fact]

@@ -234,6 +234,22 @@ public class SweepTests
         Check<PostOutputOutOfOptionsException>(new PrimaryMultiChannelIvSweepScript { PostOutputScript = "x" }.Evaluate);
         Check<BiasRetentionOutOfOptionsException>(new PrimaryMultiChannelIvSweepScript { BiasRetentionScript = "x" }.Evaluate);
         Check<SmuSweepScaleOutOfOptionsException>(new PrimaryMultiChannelIvSweepScript { ScaleScript = "x" }.Evaluate);
+        Check<SmuSweepLocusOutOfOptionsException>(new PrimaryMultiChannelIvSweepScript { LocusScript = "x" }.Evaluate);
+    }
+
+    [Fact]
+    public void RangePowerComplianceNumberTextReplacesScript()
+    {
+        var sweep = TwoChannels();
+        foreach (var range in new dynamic[] { sweep.Sequence[0].ISweep, sweep.Sequence[1].VSweep })
+        {
+            range.PowerComplianceScript = "pw";
+            range.PowerComplianceScript = "0.3";
+        }
+
+        ParameterPack pack = Packed(sweep.Pack);
+        Assert.Equal(0.3, pack.Parameters["Measurement.Primary.PowerCompliance", 0].Value);
+        Assert.Equal(0.3, pack.Parameters["Measurement.Primary.PowerCompliance", 1].Value);
     }
 
     private static PrimaryMultiChannelIvSweepScript TwoChannels()

@@ -1,5 +1,4 @@
 using System;
-using Bypass = System.IDisposable;
 
 using ResourceDescriptor = Agilent.B1500.Instrumentation.Models.Generic.Primitives.ServiceInterface.ResourceDescriptor;
 using ITranslation = Agilent.B1500.Transport.ITranslation;
@@ -11,10 +10,10 @@ namespace Agilent.B1500.Test.Methods.PrimitiveTest.TelbeTo
     /// Stands in for each channel's unit with a script text for its lifetime, then puts the
     /// original units back and reassigns channels on Dispose.
     /// </summary>
-    public class IvListSweepChannelUnitBypass : Bypass
+    public class IvListSweepChannelUnitBypass : IDisposable
     {
         private readonly IvListSweepChannelDefinition definition;
-        private readonly ResourceDescriptor[] concretes;
+        private readonly ResourceDescriptor[] originalUnits;
         private readonly Translation translation;
 
         public IvListSweepChannelUnitBypass(IvListSweepChannelDefinition definition)
@@ -25,7 +24,7 @@ namespace Agilent.B1500.Test.Methods.PrimitiveTest.TelbeTo
 
             // This runs before AssignChannels so that channels without a unit script get one, and
             // the original units are recorded for Restore and Map.
-            concretes = AvoidConcretes(this.definition);
+            originalUnits = ReplaceUnitsWithPlaceholders(this.definition);
 
             try
             {
@@ -35,13 +34,13 @@ namespace Agilent.B1500.Test.Methods.PrimitiveTest.TelbeTo
             {
                 // If assignment fails, the unit scripts are put back before rethrowing, because
                 // Dispose never runs for an object whose constructor threw.
-                Restore(this.definition, concretes);
+                Restore(this.definition, originalUnits);
                 throw;
             }
 
             // The translation maps each original unit text to the unit assigned above, so it has
             // to be built after AssignChannels.
-            translation = Map(concretes, this.definition);
+            translation = Map(originalUnits, this.definition);
         }
 
         public ITranslation Translation
@@ -51,7 +50,7 @@ namespace Agilent.B1500.Test.Methods.PrimitiveTest.TelbeTo
 
         public void Dispose()
         {
-            Restore(definition, concretes);
+            Restore(definition, originalUnits);
             // Channels are reassigned after their scripts are restored, so the units match the
             // scripts again.
             definition.AssignChannels();
@@ -61,7 +60,7 @@ namespace Agilent.B1500.Test.Methods.PrimitiveTest.TelbeTo
         /// Only channels whose UnitScript is null are recorded. Every other slot stays null, and
         /// Restore and Map skip those slots.
         /// </summary>
-        private static ResourceDescriptor[] AvoidConcretes(IvListSweepChannelDefinition definition)
+        private static ResourceDescriptor[] ReplaceUnitsWithPlaceholders(IvListSweepChannelDefinition definition)
         {
             var unitList = new ResourceDescriptor[definition.Count];
 

@@ -15,7 +15,7 @@ namespace Agilent.B1500.Test.Methods.PrimitiveTest.TelbeTo
         /// Constructor.
         /// </summary>
         public IvListSweepSourceScript()
-            : base((ISetupContext)(new NullSetupContext()), (PrimaryIvListSweepSetup)(new PrimaryIvListSweepSetup(new NullSetupContext(), new SmuIvListSweepScriptSequence())), (SecondaryIvListSweepScript)(new SecondaryIvListSweepScript()))
+            : base(new NullSetupContext(), new PrimaryIvListSweepSetup(new NullSetupContext(), new SmuIvListSweepScriptSequence()), new SecondaryIvListSweepScript())
         {
         }
         #endregion Constructor

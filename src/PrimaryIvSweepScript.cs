@@ -23,7 +23,7 @@ namespace Agilent.B1500.Test.Methods.PrimitiveTest.TelbeTo
         /// <summary>
         /// Constructor.
         /// </summary>
-        public PrimaryIvSweepScript() : base((ISetupContext)(new NullSetupContext()), (SmuDescriptor.CreateVirtual()), (SmuPrimaryISweepScript)(new SmuPrimaryISweepScript()), (SmuPrimaryVSweepScript)(new SmuPrimaryVSweepScript()))
+        public PrimaryIvSweepScript() : base(new NullSetupContext(), SmuDescriptor.CreateVirtual(), new SmuPrimaryISweepScript(), new SmuPrimaryVSweepScript())
         {
             stopConditionScript = null;
             postOutputScript = null;

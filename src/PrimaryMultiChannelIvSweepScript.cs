@@ -28,7 +28,7 @@ namespace Agilent.B1500.Test.Methods.PrimitiveTest.TelbeTo
         /// Constructor.
         /// </summary>
         public PrimaryMultiChannelIvSweepScript() :
-            base((ISetupContext)(new NullSetupContext()), (SmuIvSweepRangeScriptSequence)(new SmuIvSweepRangeScriptSequence()))
+            base(new NullSetupContext(), new SmuIvSweepRangeScriptSequence())
         {
             locusScript = null;
             scaleScript = null;
@@ -389,7 +389,7 @@ namespace Agilent.B1500.Test.Methods.PrimitiveTest.TelbeTo
 
                 if (v != null)
                 {
-                    BiasRetention = (DataModels.IDescriptor)v;
+                    BiasRetention = v;
                 }
                 else
                 {

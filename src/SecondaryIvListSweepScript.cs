@@ -16,7 +16,7 @@ namespace Agilent.B1500.Test.Methods.PrimitiveTest.TelbeTo
         /// Constructor.
         /// </summary>
         public SecondaryIvListSweepScript()
-            : base((ISetupContext)(new NullSetupContext()), (SmuDescriptor.CreateVirtual()), (SmuSecondaryIListSweepScript)(new SmuSecondaryIListSweepScript()), (SmuSecondaryVListSweepScript)(new SmuSecondaryVListSweepScript()))
+            : base(new NullSetupContext(), SmuDescriptor.CreateVirtual(), new SmuSecondaryIListSweepScript(), new SmuSecondaryVListSweepScript())
         {
         }
         #endregion Constructor

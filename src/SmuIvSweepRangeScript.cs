@@ -28,7 +28,7 @@ namespace Agilent.B1500.Test.Methods.PrimitiveTest.TelbeTo
             {// check against current range
                 // The 1e-7 relative margin lets values at the limit pass despite rounding; for a
                 // limit of 100 anything up to 100.00001 is accepted.
-                if (Math.Abs(((SmuSweepRangeSetup)this.ISweep).Compliance.Value) > this.ISweep.ComplianceLimit * 1.0000001)
+                if (Math.Abs(this.ISweep.Compliance.Value) > this.ISweep.ComplianceLimit * 1.0000001)
                 {
                     throw new SmuVCmpOutOfRangeException("VAR1", this.ISweep.ComplianceLimit);
                 }
@@ -40,7 +40,7 @@ namespace Agilent.B1500.Test.Methods.PrimitiveTest.TelbeTo
             {
                 // The voltage sweep's compliance is a current, hence the current-compliance
                 // exception.
-                if (Math.Abs(((SmuSweepRangeSetup)this.VSweep).Compliance.Value) > this.VSweep.ComplianceLimit * 1.0000001)
+                if (Math.Abs(this.VSweep.Compliance.Value) > this.VSweep.ComplianceLimit * 1.0000001)
                 {
                     throw new SmuICmpOutOfRangeException("VAR1", this.VSweep.ComplianceLimit);
                 }
